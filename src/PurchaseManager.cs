@@ -183,7 +183,7 @@ public class PurchaseManager : MonoBehaviour, IStoreListener {
 
 		Link.CanvasUI_.GameOverAnim.SetTrigger ("GameOverMenuOut");		
 		if (Globals.Music == 1) {
-			StartCoroutine ("MusicFadeIn", 1);
+			Link.Game_.StartCoroutine ("MusicFadeIn", 1);
 		}
 		Globals.OnMenu = false;
 		Link.Game_.StartCoroutine ("ReviveFloorDownCor");
