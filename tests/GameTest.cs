@@ -94,7 +94,7 @@ public abstract class GameTest : IDisposable
     protected static Tetronimo Play(int seed = 1)
     {
         Run("seed " + seed, "press Play");
-        WaitUntil(() => Falling != null);
+        WaitUntil(() => Falling != null && GameObject.FindGameObjectWithTag("currentGhost") != null);
         return Falling;
     }
 
@@ -112,6 +112,8 @@ public abstract class GameTest : IDisposable
     {
         GameObject piece = PoolManager.GetObject(shape, new Vector3(x, y), Quaternion.identity);
         piece.tag = "Untagged";
+        foreach (BoxCollider2D box in piece.GetComponentsInChildren<BoxCollider2D>())
+            box.enabled = true;
         return piece.GetComponent<Tetronimo>();
     }
 
