@@ -20,6 +20,7 @@ public class BoardTests : GameTest
         Wait(1);
 
         Assert.Equal(10 + score, Globals.currentScore);
+        Assert.True(Link.CanvasUI_.ComboText.activeSelf);
         Assert.Equal(combo, Link.CanvasUI_.ComboText.GetComponent<Text>().text);
         Assert.True(Filled(0, 4 - lines));
         Assert.False(Filled(0, 4));

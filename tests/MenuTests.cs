@@ -22,7 +22,8 @@ public class MenuTests : GameTest
     [Fact]
     public void PlayShowsTheHudAndOffersThreeDifferentPieces()
     {
-        Play();
+        // This seed draws the same shape twice before the reroll.
+        Play(10);
         Wait(0.5f);
 
         Assert.False(Panel("Menu").activeSelf);

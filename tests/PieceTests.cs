@@ -7,10 +7,11 @@ public class PieceTests : GameTest
     static GameObject Ghost => GameObject.FindGameObjectWithTag("currentGhost");
 
     [Fact]
-    public void DragMovesThePieceInsideTheFieldAndReleaseOverBlocksDropsItAtTheGhost()
+    public void DragMovesThePieceInsideTheFieldAndReleaseOverBlocksDropsItAtTheGhostNotIntoAHole()
     {
         Tetronimo piece = Play(2);
-        Rows(0, 3, 9);
+        Rows(0, 1, 9);
+        Rows(4, 5, 9);
         Run("touch began 5 20", "touch moved 9 20");
         Assert.Equal(new float[] { 5, 6, 7, 8 }, Cells(piece).Select(c => c.x));
 
@@ -23,7 +24,7 @@ public class PieceTests : GameTest
         Run("touch ended 20 -10");
         Assert.False(piece.enabled);
         Assert.Equal(ghost, Cells(piece));
-        Assert.All(Cells(piece), c => Assert.Equal(4, c.y));
+        Assert.All(Cells(piece), c => Assert.Equal(6, c.y));
     }
 
     [Fact]
