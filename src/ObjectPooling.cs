@@ -6,10 +6,12 @@ public class ObjectPooling
 {
 	private List<PoolObject> objects;
 	private Transform objectsParent;
+	private PoolObject prefab;
 
 	public void Initialize(int count, PoolObject sample, Transform objects_parent)
 	{
 		objects = new List<PoolObject>();
+		prefab = sample;
 
 		objectsParent = objects_parent;
 
@@ -29,7 +31,7 @@ public class ObjectPooling
 			}
 		}
 
-		AddObject(objects[0], objectsParent);
+		AddObject(prefab, objectsParent);
 		return objects[objects.Count - 1];
 	}
 

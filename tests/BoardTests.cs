@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -99,6 +100,23 @@ public class BoardTests : GameTest
         WaitUntil(() => !cleared.gameObject.activeSelf, 2);
         Assert.All(cleared.transform.Cast<Transform>(), m => Assert.True(m.gameObject.activeSelf));
         Assert.Same(cleared.gameObject, PoolManager.GetObject("TetronimoLong", Vector3.zero, Quaternion.identity));
+    }
+
+    [Fact]
+    public void WhenThePoolRunsOutANewPieceIsMadeFromThePrefabNotFromAUsedOne()
+    {
+        // Every piece of the shape in use, one mino cleared and one moved by the rows.
+        Transform pool = SceneManager.GetActiveScene().GetRootGameObjects().First(r => r.name == "Pool").transform;
+        foreach (Transform used in pool.Cast<Transform>().Where(p => p.name == "TetronimoLR"))
+        {
+            used.gameObject.SetActive(true);
+            used.GetChild(0).gameObject.SetActive(false);
+            used.GetChild(3).position += new Vector3(0, 3, 0);
+        }
+
+        Transform made = PoolManager.GetObject("TetronimoLR", new Vector3(4, 10), Quaternion.identity).transform;
+        Assert.All(made.Cast<Transform>(), m => Assert.True(m.gameObject.activeSelf));
+        Assert.Equal(new[] { (-1f, 0f), (0f, 0f), (1f, 0f), (1f, 1f) }, made.Cast<Transform>().Select(m => (m.localPosition.x, m.localPosition.y)));
     }
 
     [Fact]
