@@ -101,6 +101,17 @@ public class PieceTests : GameTest
     }
 
     [Fact]
+    public void APieceHeldWhileTheFloorRisesUnderItLandsOnTheFloor()
+    {
+        Tetronimo piece = Play(2);
+        Run("touch began 5 20", "touch moved 5 -30");
+        WaitUntil(() => Globals.FloorY == 2, 40);
+        Run("touch ended 5 -30");
+        Assert.False(piece.enabled);
+        Assert.All(Cells(piece), c => Assert.Equal(2, c.y));
+    }
+
+    [Fact]
     public void ADragBelowTheFloorIsHeldAtItAndLandsThere()
     {
         Tetronimo piece = Play(2);

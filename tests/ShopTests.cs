@@ -40,11 +40,13 @@ public class ShopTests : GameTest
         Assert.Equal("ShopEnterLongOff", Sprite("Shop"));
     }
 
-    [Fact]
-    public void ASubscriptionRemovesAds()
+    [Theory]
+    [InlineData("BuyWeek")]
+    [InlineData("BuyMonth")]
+    public void ASubscriptionRemovesAds(string button)
     {
         UnityPurchasing.approvePurchases = true;
-        Run("press Shop", "wait 0.5", "press BuyMonth");
+        Run("press Shop", "wait 0.5", "press " + button);
         Assert.Equal(1, Globals.NoAdd);
         Assert.Equal(0, Globals.AddTetrProbability);
         Assert.Equal("ButtonOff", Sprite("BuyWeek"));
