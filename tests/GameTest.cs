@@ -38,7 +38,7 @@ public abstract class GameTest : IDisposable
         foreach (KeyValuePair<FieldInfo, object> field in initial)
             field.Key.SetValue(null, Copy(field.Value));
         UnityPurchasing.approvePurchases = false;
-        typeof(UnityPurchasing).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new HashSet<string>());
+        ((HashSet<string>)typeof(UnityPurchasing).GetField("owned", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         Console.SetOut(Printed);
         UnityEngine.Random.InitState(0);
         Restart();

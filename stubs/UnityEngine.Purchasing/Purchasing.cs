@@ -84,7 +84,7 @@ namespace UnityEngine.Purchasing
         // Only a test's own call sets this.
         public static bool approvePurchases;
         // Products bought for good (not consumables) keep their receipt on later starts.
-        internal static HashSet<string> owned = new HashSet<string>();
+        internal static readonly HashSet<string> owned = new HashSet<string>();
 
         // Answers on a later frame, never inside the caller's Awake.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) =>
