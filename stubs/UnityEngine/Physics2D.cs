@@ -36,7 +36,7 @@ namespace UnityEngine
         static HashSet<(Rigidbody2D body, BoxCollider2D own, BoxCollider2D other)> contacts = new HashSet<(Rigidbody2D, BoxCollider2D, BoxCollider2D)>();
 
         static List<BoxCollider2D> LiveColliders() =>
-            Engine.Live<BoxCollider2D>().Where(c => c.isActiveAndEnabled && !c.destroyed).ToList();
+            Engine.Live<BoxCollider2D>().Where(c => c.isActiveAndEnabled).ToList();
 
         // Each body's own boxes (its object's and its children's) against every other box: a new
         // overlap sends OnTriggerEnter2D to the body's object, an ended one OnTriggerExit2D.
@@ -47,7 +47,7 @@ namespace UnityEngine
             var entered = new List<(Rigidbody2D, BoxCollider2D, BoxCollider2D)>();
             foreach (Rigidbody2D body in Engine.Live<Rigidbody2D>())
             {
-                if (body.destroyed || !body.gameObject.activeInHierarchy)
+                if (!body.gameObject.activeInHierarchy)
                     continue;
                 BoxCollider2D[] own = body.GetComponentsInChildren<BoxCollider2D>().Where(c => c.enabled).ToArray();
                 foreach (BoxCollider2D mine in own)
