@@ -20,6 +20,8 @@ public static class GameScene
         PlayerPrefs.path = playerPrefsPath;
         SceneManager.builders[Name] = Build;
         SceneManager.LoadScene(Name);
+        // The frame that loads the scene, then its first frame, before any input as in Unity.
+        Engine.Frame();
         Engine.Frame();
     }
 

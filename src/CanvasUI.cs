@@ -122,13 +122,14 @@ public class CanvasUI : MonoBehaviour
         Application.OpenURL(url);
     }
     /// <summary>
-    /// Resets the in-memory values before wiping PlayerPrefs; Vibration keeps its current value.
+    /// Resets the in-memory values to their defaults before wiping PlayerPrefs.
     /// </summary>
     public void Menu_DelSave()
     { 
         Globals.bestScore = 0;
         Globals.FX = 1;
         Globals.Music = 1;
+        Globals.Vibration = 1;
         PlayerPrefs.DeleteAll();
     }
 
@@ -361,7 +362,7 @@ public class CanvasUI : MonoBehaviour
         StartCoroutine("ToMenuCor");
     }
     /// <summary>
-    /// Unlike the other settings openers, this leaves the vibration sprite as it was.
+    /// Like the other settings openers, this sets the FX, music and vibration sprites.
     /// </summary>
     public void GameOver_Settin()
     {
@@ -384,6 +385,15 @@ public class CanvasUI : MonoBehaviour
         else if (Globals.Music == 0)
         {
             MusicButton.image.sprite = Link.Data_.ButtonImage[1];
+        }
+
+        if (Globals.Vibration == 1)
+        {
+            VibrationButton.image.sprite = Link.Data_.ButtonImage[0];
+        }
+        else if (Globals.Vibration == 0)
+        {
+            VibrationButton.image.sprite = Link.Data_.ButtonImage[1];
         }
     }
     /// <summary>

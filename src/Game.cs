@@ -528,9 +528,8 @@ public class Game : MonoBehaviour
 
         GameObject addAnim;//добавочный блок
 
-        // Range(0, 101) gives 0 to 100, so a probability of 100 always passes and 0 still passes
-        // on a roll of 0.
-        int rndChance = Random.Range(0, 101);
+        // Range(1, 101) gives 1 to 100, so a probability of 100 always passes and 0 never does.
+        int rndChance = Random.Range(1, 101);
 
         if (rndChance <= Globals.AddTetrProbability && !Globals.OnMenu && randAdd == tetrNumber)
         {

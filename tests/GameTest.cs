@@ -54,7 +54,6 @@ public abstract class GameTest : IDisposable
     {
         File.WriteAllText(PrefsFile, prefs);
         GameScene.Start(PrefsFile);
-        Engine.Frame();
     }
 
     protected static void Run(params string[] commands)

@@ -85,6 +85,18 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void SettingsOpenedFromGameOverShowTheSavedSettings()
+    {
+        Restart("Music=0\nVibration=0");
+        Play(2);
+        Rows(0, 20, 0);
+        WaitUntil(() => Link.CanvasUI_.GameOver.activeSelf);
+        Run("press GameOverSettings");
+        Assert.Equal("ButtonOff", GameScene.Buttons["Music"].image.sprite.name);
+        Assert.Equal("ButtonOff", GameScene.Buttons["Vibration"].image.sprite.name);
+    }
+
+    [Fact]
     public void PauseMenuReloadsToTheMenuAndReplayStraightIntoPlay()
     {
         Play();
@@ -107,7 +119,7 @@ public class MenuTests : GameTest
     [Fact]
     public void RateOpensTheStoreDeleteSaveWipesAndQuitSaves()
     {
-        Restart("bestScore=250\nFX=0\nMusic=0");
+        Restart("bestScore=250\nFX=0\nMusic=0\nVibration=0");
         Run("press Rate");
         Assert.Contains("open url: " + Link.CanvasUI_.url, Printed.ToString());
 
@@ -115,10 +127,12 @@ public class MenuTests : GameTest
         Assert.Equal(0, Globals.bestScore);
         Assert.Equal(1, Globals.FX);
         Assert.Equal(1, Globals.Music);
+        Assert.Equal(1, Globals.Vibration);
         Assert.Equal("", Prefs);
 
         Run("quit");
         Assert.Contains("bestScore=0", Prefs);
         Assert.Contains("FX=1", Prefs);
+        Assert.Contains("Vibration=1", Prefs);
     }
 }

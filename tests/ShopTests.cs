@@ -38,6 +38,12 @@ public class ShopTests : GameTest
         Run("press ShopBack", "wait 0.5", "press Play", "press Pause", "wait 0.5", "press PauseMenu", "wait 1");
         Assert.Equal(1, Globals.NoAdd);
         Assert.Equal("ShopEnterLongOff", Sprite("Shop"));
+
+        // This seed's second trio rolls 0 for the bonus block, which must not pass without ads.
+        Play(149);
+        WaitUntil(() => Globals.currentScore == 30);
+        Wait(0.5f);
+        Assert.DoesNotContain(Pieces(), p => p.transform.Cast<Transform>().Any(m => m.childCount > 0));
     }
 
     [Theory]
