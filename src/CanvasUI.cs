@@ -55,6 +55,8 @@ public class CanvasUI : MonoBehaviour
         Link.Game_.StopAllCoroutines();
         Link.Game_.NewTetronimoTrio = 0;
         Link.Game_.ClearField();
+        // The clear may cut a landing short before it gives the input back.
+        Globals.CheckInput = true;
         ParticleEmissionOff();
 
         // On a restart the menu is hidden at once instead of animating out.

@@ -40,15 +40,16 @@ public class FallStretch : MonoBehaviour
     private void OnDisable()
     {
         Game.OnClear -= ReturnToPool;
+        DisableCorStarted = false;
     }
     private IEnumerator FallStretchCor()
     {
         // Сжатие
         for (int i = 0; i < 5; i++)
         {
-            // Compares the quaternion's z component, so any rotation that makes z non-zero
-            // squashes along x.
-            if (transform.rotation.z == 0)
+            // Squashes along the local axis that is world-vertical: y at 0 or 180 degrees, x at 90
+            // or 270.
+            if (Mathf.Round(transform.rotation.eulerAngles.z) % 180 == 0)
             {
                 transform.localScale -= new Vector3(0, 0.03f, 0);
             }
@@ -64,7 +65,7 @@ public class FallStretch : MonoBehaviour
         // Возврат в обратном порядке
         for (int i = 0; i < 5; i++)
         {
-            if(transform.rotation.z == 0)
+            if(Mathf.Round(transform.rotation.eulerAngles.z) % 180 == 0)
             {
                 transform.localScale += new Vector3(0, 0.03f, 0);
             }

@@ -333,7 +333,7 @@ public class Tetronimo : MonoBehaviour
                 DownWithoutFX = true;
                 MoveDownEnd();
             }
-            else if (Mathf.Abs(tetronimoWay.magnitude) <= 0.25)
+            else if (Mathf.Abs(tetronimoWay.magnitude) <= 0.25 && IsMoveDown)
             {
                 if (!rotateTimerEnd && allowRotation && CanRotate && !IsOnTrigger && !Globals.IsFallAnimation && !CheckUnder())
                 {
@@ -342,8 +342,8 @@ public class Tetronimo : MonoBehaviour
             }
             else
             {
-                // Dropped elsewhere: it snaps to the grid, then lands if resting or resumes
-                // falling at base speed.
+                // Dropped elsewhere or after a drag: it snaps to the grid, then lands if resting or
+                // resumes falling at base speed.
                 transform.position = Link.Game_.Round(transform.position);
                 if (CheckUnder())
                 {
@@ -442,6 +442,7 @@ public class Tetronimo : MonoBehaviour
 						OnRotate(-num);
 					}
 					MoveDownEnd();
+					return;
 				}
 			}
 		}

@@ -22,8 +22,10 @@ public class MenuTests : GameTest
     [Fact]
     public void PlayShowsTheHudAndOffersThreeDifferentPieces()
     {
+        // Pressed while a menu piece is landing, which holds the input until the landing ends.
         // This seed draws the same shape twice before the reroll.
-        Play(10);
+        WaitUntil(() => !Globals.CheckInput, 30);
+        Tetronimo piece = Play(10);
         Wait(0.5f);
 
         Assert.False(Panel("Menu").activeSelf);
@@ -33,6 +35,9 @@ public class MenuTests : GameTest
         Assert.Equal(3, trio.Select(p => p.name).Distinct().Count());
         Assert.Single(trio, p => p.enabled);
         Assert.All(trio.Where(p => !p.enabled), p => Assert.Equal(0.7f, p.transform.localScale.x, 3));
+
+        Run("touch began 5 20", "touch moved 20 20");
+        Assert.Equal(9, Cells(piece).Max(c => c.x));
     }
 
     [Fact]

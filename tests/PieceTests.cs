@@ -64,6 +64,32 @@ public class PieceTests : GameTest
     }
 
     [Fact]
+    public void TapThatTurnsThePieceThroughTheFloorIsUndoneAndLandsItOnce()
+    {
+        Tetronimo piece = Play(2);
+        int y = (int)Mathf.Round(21 - piece.transform.position.y);
+        Run("touch began 5 20", "touch moved 5 " + y, "touch ended 5 " + y);
+        Assert.Equal(0.95f, piece.transform.position.y, 3);
+
+        Run("touch began 5 20", "touch ended 5 20");
+        Wait(1);
+        Assert.False(piece.enabled);
+        Assert.Equal(10, Globals.currentScore);
+        Assert.All(piece.transform.Cast<Transform>(), m => Assert.Equal(0, m.rotation.eulerAngles.z));
+        Assert.All(piece.transform.Cast<Transform>(), m => Assert.Same(m, Game.grid[(int)m.position.x, 0]));
+    }
+
+    [Fact]
+    public void ADragBroughtBackToWhereItBeganDropsThePieceAndItFallsOn()
+    {
+        Tetronimo piece = Play(2);
+        Run("touch began 5 20", "touch moved 7 20", "touch moved 5 20", "touch ended 5 20");
+        float y = piece.transform.position.y;
+        Wait(1);
+        Assert.True(piece.transform.position.y < y);
+    }
+
+    [Fact]
     public void GhostRestsOnTheLowestFreePlaceAndFollowsThePiece()
     {
         Tetronimo piece = Play(2);
