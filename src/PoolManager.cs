@@ -8,7 +8,7 @@ public static class PoolManager
     public string name;
     public PoolObject prefab;
     public int count;
-    public ObjectPooling ferula;
+    public ObjectPooling pool;
   }
 
   static PoolPart[] pools;
@@ -27,8 +27,8 @@ public static class PoolManager
     {       
       if (pools[i].prefab != null)
       {
-        pools[i].ferula = new ObjectPooling();
-        pools[i].ferula.Initialize(pools[i].count, pools[i].prefab, objectsParent.transform);
+        pools[i].pool = new ObjectPooling();
+        pools[i].pool.Initialize(pools[i].count, pools[i].prefab, objectsParent.transform);
       }
     }      
   }
@@ -43,7 +43,7 @@ public static class PoolManager
       {
         if (string.Compare(pools[i].name, name) == 0)
         {         
-          result = pools[i].ferula.GetObject().gameObject;
+          result = pools[i].pool.GetObject().gameObject;
 
           result.transform.position = position;
 
