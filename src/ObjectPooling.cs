@@ -37,7 +37,7 @@ public class ObjectPooling
 
 	private void AddObject(PoolObject sample, Transform objects_parent)
 	{
-		GameObject newObject = (GameObject)Object.Instantiate(sample.gameObject);
+		GameObject newObject = Object.Instantiate(sample.gameObject);
 
 		newObject.name = sample.name;
 		newObject.transform.SetParent(objects_parent);

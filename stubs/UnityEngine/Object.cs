@@ -20,7 +20,7 @@ namespace UnityEngine
 
         internal Object CloneMembers() => (Object)MemberwiseClone();
 
-        public static Object Instantiate(Object original) => Engine.Clone((GameObject)original);
+        public static T Instantiate<T>(T original) where T : Object => (T)(Object)Engine.Clone((GameObject)(Object)original);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
