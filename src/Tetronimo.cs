@@ -31,7 +31,7 @@ public class Tetronimo : MonoBehaviour
 	private bool NewDelta;
 	private bool IsMoveDown;
     public Transform GhostTetrominoObj;
-    public delegate void Method_int(System.Int32 index);
+    public delegate void Method_int(int index);
     /// <summary>
     /// Carries the applied angle so the ghost can rotate to match. It is raised without a null
     /// check, so it needs a subscriber whenever a "currentGhost" object exists.
@@ -71,11 +71,11 @@ public class Tetronimo : MonoBehaviour
 	private void Awake()
 	{
 		// Expects exactly four child minos. A fifth child would overflow the array.
-		int num = 0;
-		foreach (Transform item in transform)
+		int index = 0;
+		foreach (Transform mino in transform)
 		{
-			Minos[num] = item;
-			num++;
+			Minos[index] = mino;
+			index++;
 		}
 		for (int i = 0; i < Minos.Length; i++)
 		{
@@ -141,8 +141,8 @@ public class Tetronimo : MonoBehaviour
 		IsMoveDown = false;
 		// Landed pieces are recognised by the "Untagged" or "OldTetronimo" tag in OnOtherTetronimo
 		// and OnTriggerEnter2D.
-		base.tag = "Untagged";
-		base.enabled = false;
+		tag = "Untagged";
+		enabled = false;
 	}
 
 	private void Update()
@@ -167,7 +167,7 @@ public class Tetronimo : MonoBehaviour
 					{
 						if (Globals.Vibration == 1 && !Globals.OnMenu)
 						{
-							Vibration.Vibrate(25L);
+							Vibration.Vibrate(25);
 						}
 						WallVibratedLeft = true;
 					}
@@ -182,7 +182,7 @@ public class Tetronimo : MonoBehaviour
 					{
 						if (Globals.Vibration == 1 && !Globals.OnMenu)
 						{
-							Vibration.Vibrate(25L);
+							Vibration.Vibrate(25);
 						}
 						WallVibratedRight = true;
 					}
@@ -206,7 +206,7 @@ public class Tetronimo : MonoBehaviour
                 BorderR.color = new Color(1f, 1f, 1f, 0f);
             }
         }
-		for (int j = 0; (float)j < 4f; j++)
+		for (int j = 0; j < Minos.Length; j++)
 		{
 			if (Minos[j] != null)
 			{
@@ -217,7 +217,7 @@ public class Tetronimo : MonoBehaviour
 		if (IsMoveDown)
 		{
 			// FallSpeed is a distance per frame. It is not scaled by Time.deltaTime.
-			base.transform.Translate(Vector3.down * FallSpeed, Space.World);
+			transform.Translate(Vector3.down * FallSpeed, Space.World);
 		}
 	}
 
@@ -227,10 +227,10 @@ public class Tetronimo : MonoBehaviour
 	/// </summary>
 	private void offCurrentTetronimoColor()
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
-			Color color = item.GetComponent<SpriteRenderer>().color;
-			item.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 0.45f);
+			Color color = mino.GetComponent<SpriteRenderer>().color;
+			mino.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 0.45f);
 		}
 		PlayInOutSound(0);
 		Colored = false;
@@ -239,10 +239,10 @@ public class Tetronimo : MonoBehaviour
 
 	public void onCurrentTetronimoColor()
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
-			Color color = item.GetComponent<SpriteRenderer>().color;
-			item.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 1f);
+			Color color = mino.GetComponent<SpriteRenderer>().color;
+			mino.GetComponent<SpriteRenderer>().color = new Color(color.r, color.g, color.b, 1f);
 		}
 		PlayInOutSound(1);
 		Colored = true;
@@ -361,12 +361,12 @@ public class Tetronimo : MonoBehaviour
 
     public bool CheckUnder()
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
 			// Ray covers 0.8 to 1.2 below each mino centre, that is, the cell directly below.
 			// Every collider hit must have a parent.
-			RaycastHit2D raycastHit2D = Physics2D.Raycast(item.transform.position + new Vector3(0f, -0.8f, 0f), new Vector2(0f, -1f), 0.4f);
-			if ((bool)raycastHit2D.collider && raycastHit2D.collider.transform.parent.tag != "Tetronimo")
+			RaycastHit2D hit = Physics2D.Raycast(mino.transform.position + new Vector3(0f, -0.8f, 0f), new Vector2(0f, -1f), 0.4f);
+			if (hit.collider && hit.collider.transform.parent.tag != "Tetronimo")
 			{
 				return true;
 			}
@@ -376,9 +376,9 @@ public class Tetronimo : MonoBehaviour
 
 	private void Rotate(bool touch)
 	{
-		int num = 0;
+		int angle = 0;
 		StartCoroutine("RotateWaitCor");
-		Vector2 vector = transform.position;
+		Vector2 startPosition = transform.position;
 		Quaternion rotation = transform.rotation;
 		if (limitRotation)
 		{
@@ -389,7 +389,7 @@ public class Tetronimo : MonoBehaviour
 				transform.Rotate(0f, 0f, -90f);
 				// Minos turn opposite to the parent, so their world rotation stays unchanged.
 				RotateMinos(90);
-				num = 90;
+				angle = 90;
 				if (GameObject.FindGameObjectWithTag("currentGhost") != null)
 				{
 					OnRotate(90);
@@ -399,7 +399,7 @@ public class Tetronimo : MonoBehaviour
 			{
 				transform.Rotate(0f, 0f, 90f);
 				RotateMinos(-90);
-				num = -90;
+				angle = -90;
 				if (GameObject.FindGameObjectWithTag("currentGhost") != null)
 				{
 					OnRotate(-90);
@@ -410,7 +410,7 @@ public class Tetronimo : MonoBehaviour
 		{
 			transform.Rotate(0f, 0f, 90f);
 			RotateMinos(-90);
-			num = -90;
+			angle = -90;
 			if (GameObject.FindGameObjectWithTag("currentGhost") != null)
 			{
 				OnRotate(-90);
@@ -420,26 +420,26 @@ public class Tetronimo : MonoBehaviour
 		// two columns is pulled back.
 		for (int i = 0; i < 2; i++)
 		{
-			foreach (Transform item in base.transform)
+			foreach (Transform mino in transform)
 			{
-				Vector2 vector2 = item.position;
-				if (vector2.x < 0f)
+				Vector2 minoPosition = mino.position;
+				if (minoPosition.x < 0f)
 				{
-					base.transform.position += new Vector3(1f, 0f, 0f);
+					transform.position += new Vector3(1f, 0f, 0f);
 				}
-				if (vector2.x > 9f)
+				if (minoPosition.x > 9f)
 				{
-					base.transform.position += new Vector3(-1f, 0f, 0f);
+					transform.position += new Vector3(-1f, 0f, 0f);
 				}
                 // Rotating through the floor undoes the rotation and lands the piece at once.
-                if (vector2.y < Globals.FloorY)
+                if (minoPosition.y < Globals.FloorY)
 				{
-					base.transform.position = vector;
+					transform.position = startPosition;
 					transform.rotation = rotation;
-					RotateMinos(-num);
+					RotateMinos(-angle);
 					if (GameObject.FindGameObjectWithTag("currentGhost") != null)
 					{
-						OnRotate(-num);
+						OnRotate(-angle);
 					}
 					MoveDownEnd();
 					return;
@@ -450,12 +450,12 @@ public class Tetronimo : MonoBehaviour
 		// rotation.
 		if (OnOtherTetronimo() || IsOnTrigger || CheckUnder())
 		{
-			base.transform.position = vector;
+			transform.position = startPosition;
 			transform.rotation = rotation;
-			RotateMinos(-num);
+			RotateMinos(-angle);
 			if (GameObject.FindGameObjectWithTag("currentGhost") != null)
 			{
-				OnRotate(-num);
+				OnRotate(-angle);
 			}
 		}
 		else
@@ -471,12 +471,12 @@ public class Tetronimo : MonoBehaviour
 
 	public bool OnOtherTetronimo()
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
-			Vector2 vector = Link.Game_.Round(item.position);
+			Vector2 cell = Link.Game_.Round(mino.position);
 			// Hit only when the cell holds a mino of another piece whose parent tag marks it as
 			// landed. The piece's own minos are ignored.
-			if (!(Link.Game_.GetTransformAtGridPosition(vector) != null) || !(Link.Game_.GetTransformAtGridPosition(vector).parent != base.transform) || (!(Link.Game_.GetTransformAtGridPosition(vector).parent.tag == "Untagged") && !(Link.Game_.GetTransformAtGridPosition(vector).parent.tag == "OldTetronimo")))
+			if (Link.Game_.GetTransformAtGridPosition(cell) == null || Link.Game_.GetTransformAtGridPosition(cell).parent == transform || (Link.Game_.GetTransformAtGridPosition(cell).parent.tag != "Untagged" && Link.Game_.GetTransformAtGridPosition(cell).parent.tag != "OldTetronimo"))
 			{
 				continue;
 			}
@@ -538,12 +538,11 @@ public class Tetronimo : MonoBehaviour
 
         // Without the Rigidbody2D no further trigger callbacks reach this piece.
         Destroy(GetComponent<Rigidbody2D>());
-        float num = GetComponent<Tetronimo>().maxDown;
         // maxDown is the lowest mino's offset from the pivot. With FloorY 0 and maxDown -1, the
         // pivot stays at 1 or higher.
-        if (transform.position.y < Globals.FloorY - num)
+        if (transform.position.y < Globals.FloorY - maxDown)
         {
-            transform.position = new Vector3(transform.position.x, Globals.FloorY - num);
+            transform.position = new Vector3(transform.position.x, Globals.FloorY - maxDown);
         }
 
         // Lifting can leave the piece one cell above its support, so it drops one row.
@@ -569,11 +568,11 @@ public class Tetronimo : MonoBehaviour
 
         if (Globals.OnMenu)
         {
-            base.tag = "OldTetronimo";
+            tag = "OldTetronimo";
         }
         else
         {
-            base.tag = "Untagged";
+            tag = "Untagged";
         }
 
         FallSpeed = Link.Data_.FallSpeed;
@@ -661,80 +660,80 @@ public class Tetronimo : MonoBehaviour
 	{
 		// maxLeft is negative for minos left of the pivot. With maxLeft -1 the pivot x stays at 1
 		// or more.
-		if (base.transform.position.x < 0f - maxLeft)
+		if (transform.position.x < -maxLeft)
 		{
-			base.transform.position = new Vector3(0f - maxLeft, base.transform.position.y);
+			transform.position = new Vector3(-maxLeft, transform.position.y);
 		}
-		if (base.transform.position.x > 9f - maxRight)
+		if (transform.position.x > 9f - maxRight)
 		{
-			base.transform.position = new Vector3(9f - maxRight, base.transform.position.y);
+			transform.position = new Vector3(9f - maxRight, transform.position.y);
 		}
-        if (base.transform.position.y < Globals.FloorY - maxDown)
+        if (transform.position.y < Globals.FloorY - maxDown)
         {
-            base.transform.position = new Vector3(base.transform.position.x, Globals.FloorY - maxDown);
+            transform.position = new Vector3(transform.position.x, Globals.FloorY - maxDown);
         }
         // Caps the pivot height at 22.
-        if (base.transform.position.y >= 22f)
+        if (transform.position.y >= 22f)
         {
-            base.transform.position = new Vector3(base.transform.position.x, 22f);
+            transform.position = new Vector3(transform.position.x, 22f);
         }
 	}
 
 	private void Borders()
 	{
-		left = base.transform.GetChild(0);
-		right = base.transform.GetChild(0);
-		down = base.transform.GetChild(0);
-		up = base.transform.GetChild(0);
-		int num = 0;
+		left = transform.GetChild(0);
+		right = transform.GetChild(0);
+		down = transform.GetChild(0);
+		up = transform.GetChild(0);
+		int index = 0;
 		for (int i = 0; i < 4; i++)
 		{
 			downs[i] = null;
 		}
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
 			// Rounded mino positions are compared with the unrounded positions of the current
 			// extremes.
-			Vector2 vector = Link.Game_.Round(item.position);
-			if (vector.x < left.position.x)
+			Vector2 rounded = Link.Game_.Round(mino.position);
+			if (rounded.x < left.position.x)
 			{
-				left = item;
+				left = mino;
 			}
-			if (vector.x > right.position.x)
+			if (rounded.x > right.position.x)
 			{
-				right = item;
+				right = mino;
 			}
-			if (vector.y < down.position.y)
+			if (rounded.y < down.position.y)
 			{
-				down = item;
+				down = mino;
 			}
-			if (vector.y > up.position.y)
+			if (rounded.y > up.position.y)
 			{
-				up = item;
+				up = mino;
 			}
 		}
-		foreach (Transform item2 in base.transform)
+		foreach (Transform mino in transform)
 		{
 			// Exact float comparison. downs keeps the child order, and minos not on the bottom row
 			// stay null.
-			if (item2.position.y == down.position.y)
+			if (mino.position.y == down.position.y)
 			{
-				downs[num] = item2;
+				downs[index] = mino;
 			}
-			num++;
+			index++;
 		}
 		// Extents are world offsets from the pivot and include the current rotation.
-		maxLeft = left.position.x - base.transform.position.x;
-		maxRight = right.position.x - base.transform.position.x;
-		maxDown = down.position.y - base.transform.position.y;
-		maxUp = up.position.y - base.transform.position.y;
+		maxLeft = left.position.x - transform.position.x;
+		maxRight = right.position.x - transform.position.x;
+		maxDown = down.position.y - transform.position.y;
+		maxUp = up.position.y - transform.position.y;
 	}
 
 	public void RotateMinos(int Angle)
 	{
-		foreach (Transform item in base.transform)
+		foreach (Transform mino in transform)
 		{
-			item.Rotate(new Vector3(0f, 0f, Angle));
+			mino.Rotate(new Vector3(0f, 0f, Angle));
 		}
 	}
 
